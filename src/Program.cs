@@ -18,6 +18,7 @@ class Program
 	static SpeechSynthesizer ss = new SpeechSynthesizer();
 
 	static void Main(string[] args) {
+		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		ss.Rate = 10;
 
 		string area = args.Length == 0 ? _InitArea() : args[0];
@@ -165,7 +166,7 @@ class Program
 	static void _InitUrl() {
 		// Each key is a town name as typed by the user. Several towns point to the same page.
 		// Assigning a key that is already present replaces its earlier URL.
-		string url_ykool = "http://weather.yahoo.co.jp/weather/jp/";
+		string url_ykool = Environment.GetEnvironmentVariable("WEATHER_URL") ?? "http://weather.yahoo.co.jp/weather/jp/";
 		/* 北海道 */
 		url["稚内"] = url_ykool +  "1a/1100.html";
 		url["旭川"] = url_ykool +  "1a/1200.html";
