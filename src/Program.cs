@@ -165,7 +165,6 @@ class Program
 	}
 	static void _InitUrl() {
 		// Each key is a town name as typed by the user. Several towns point to the same page.
-		// Assigning a key that is already present replaces its earlier URL.
 		string url_ykool = Environment.GetEnvironmentVariable("WEATHER_URL") ?? "http://weather.yahoo.co.jp/weather/jp/";
 		/* 北海道 */
 		url["稚内"] = url_ykool +  "1a/1100.html";
@@ -221,7 +220,7 @@ class Program
 		url["八丈島"] = url_ykool + "13/4410.html";
 		url["父島"] = url_ykool +  "13/4410.html";
 		/* 関東２ */
-		url["横浜父"] = url_ykool + "14/4610.html";
+		url["横浜"] = url_ykool + "14/4610.html";
 		url["小田原"] = url_ykool + "14/4620.html";
 		/* 北陸 */
 		url["新潟"] = url_ykool +  "15/5410.html";
@@ -243,7 +242,7 @@ class Program
 		/* 東海 */
 		url["岐阜"] = url_ykool +  "21/5210.html";
 		url["高山"] = url_ykool +  "21/5220.html";
-		url["岐阜"] = url_ykool +  "22/5010.html";
+		url["静岡"] = url_ykool +  "22/5010.html";
 		url["網代"] = url_ykool +  "22/5020.html";
 		url["三島"] = url_ykool +  "22/5030.html";
 		url["浜松"] = url_ykool +  "22/5040.html";
@@ -266,7 +265,7 @@ class Program
 		/* 中国 */
 		url["鳥取"] = url_ykool +  "31/6910.html";
 		url["米子"] = url_ykool +  "31/6920.html";
-		url["鳥取"] = url_ykool +  "32/6810.html";
+		url["松江"] = url_ykool +  "32/6810.html";
 		url["浜田"] = url_ykool +  "32/6820.html";
 		url["西郷"] = url_ykool +  "32/6830.html";
 		url["岡山"] = url_ykool +  "33/6610.html";
@@ -281,7 +280,7 @@ class Program
 		url["徳島"] = url_ykool +  "36/7110.html";
 		url["日和佐"] = url_ykool + "36/7120.html";
 		url["高松"] = url_ykool +  "37/7200.html";
-		url["高松"] = url_ykool +  "38/7310.html";
+		url["松山"] = url_ykool +  "38/7310.html";
 		url["新居浜"] = url_ykool + "38/7320.html";
 		url["宇和島"] = url_ykool + "38/7330.html";
 		url["高知"] = url_ykool +  "39/7410.html";

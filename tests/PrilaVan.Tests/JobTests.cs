@@ -29,6 +29,19 @@ namespace PrilaVan.Tests {
 			Assert.Equal("12月13日(日)", run.Press(Down));
 		}
 
+		// The stand-in site has no page for these towns, so the run ends once it has asked.
+		[Theory]
+		[InlineData("岐阜", "/21/5210.html")]
+		[InlineData("静岡", "/22/5010.html")]
+		[InlineData("松江", "/32/6810.html")]
+		[InlineData("松山", "/38/7310.html")]
+		[InlineData("横浜", "/14/4610.html")]
+		public void TownAsksTheSiteForItsOwnPage(string town, string page) {
+			using var run = new ProgramRun(town);
+			run.Exit();
+			lock (Requested) Assert.Contains(page, Requested);
+		}
+
 		[Fact]
 		public void NoArgumentReadsTheTownFrom177Ini() {
 			using var run = new ProgramRun("");

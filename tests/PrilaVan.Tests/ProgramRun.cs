@@ -15,6 +15,8 @@ namespace PrilaVan.Tests {
 	public sealed class ProgramRun : IDisposable {
 		public const string Down = "\x1b[B", Up = "\x1b[A", Right = "\x1b[C", Left = "\x1b[D";
 		public static readonly string Root = FindRoot();
+		// The paths the program asked the stand-in site for.
+		public static readonly List<string> Requested = new List<string>();
 		static readonly string weatherUrl = Serve(Path.Combine(Root, "stubs", "weather"));
 
 		readonly Process process;
@@ -94,7 +96,9 @@ namespace PrilaVan.Tests {
 			new Thread(() => {
 				while (true) {
 					var context = listener.GetContext();
-					string file = Path.Combine(folder, context.Request.Url.AbsolutePath.TrimStart('/'));
+					string path = context.Request.Url.AbsolutePath;
+					lock (Requested) Requested.Add(path);
+					string file = Path.Combine(folder, path.TrimStart('/'));
 					if (File.Exists(file)) {
 						byte[] page = File.ReadAllBytes(file);
 						context.Response.OutputStream.Write(page, 0, page.Length);
