@@ -3,8 +3,7 @@
 namespace System.Speech.Synthesis {
 	public enum SynthesizerState {
 		Ready,
-		Speaking,
-		Paused
+		Speaking
 	}
 
 	public class SpeechSynthesizer {
