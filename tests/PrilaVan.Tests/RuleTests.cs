@@ -27,7 +27,7 @@ namespace PrilaVan.Tests {
 			weather.CreateData(weather.Today, Section("Today"));
 			Assert.Equal("12月13日(日)", weather.Today[1]);
 			Assert.Equal("12 ど", weather.Today[5]);
-			Assert.Equal("+2 ど", weather.Today[7]);
+			Assert.Equal("不明", weather.Today[7]);
 			Assert.Equal("マイナス1 ど", weather.Today[9]);
 			Assert.Equal("マイナス3 ど", weather.Today[11]);
 			Assert.Equal("不明", weather.Today[14]);

@@ -54,18 +54,18 @@ namespace PrilaVan.Class {
 			dic[23] = "波";
 			dic[24] = txt[22];
 
-			// TTS of Windowsは日本語文の先頭にマイナスがあると読み上げないので、全てのマイナス記号を「マイナス」に置き換える
-			dic[5] = dic[5].Replace("-", "マイナス");
-			dic[7] = dic[7].Replace("-", "マイナス");
-			dic[9] = dic[9].Replace("-", "マイナス");
-			dic[11] = dic[11].Replace("-", "マイナス");
-
 			// 上記で格納できなかった場合は不明を格納しておく
 			for (int i = 0; i < dic.Count; i++) {
 				if (Regex.IsMatch(dic[i], "---")) {
 					dic[i] = "不明";
 				}
 			}
+
+			// TTS of Windowsは日本語文の先頭にマイナスがあると読み上げないので、全てのマイナス記号を「マイナス」に置き換える
+			dic[5] = dic[5].Replace("-", "マイナス");
+			dic[7] = dic[7].Replace("-", "マイナス");
+			dic[9] = dic[9].Replace("-", "マイナス");
+			dic[11] = dic[11].Replace("-", "マイナス");
 		}
 
 		public void CreateWeek(string text) {
