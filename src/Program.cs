@@ -159,7 +159,7 @@ class Program
 		using( System.IO.StreamReader sr = new System.IO.StreamReader("177.ini", Encoding.GetEncoding("SHIFT-JIS")) ) {
 			// Only the first line of 177.ini is used, trimmed, and it must match a key in url
 			// exactly.
-			area = sr.ReadLine().Trim();
+			area = (sr.ReadLine() ?? "").Trim();
 		}
 		return area;
 	}

@@ -58,10 +58,20 @@ namespace PrilaVan.Tests {
 			AssertToldAndEnds(run, "177.ini が見つかりませんでした。177.ini ファイルがあるか、確認してください。");
 		}
 
+		const string Unknown = "指定された地域がこのプログラムで認識できませんでした。コマンドラインの引数か、177.iniの中身を確認してください。";
+
 		[Fact]
 		public void UnknownTownIsToldAndEnds() {
 			using var run = new ProgramRun("''");
-			AssertToldAndEnds(run, "指定された地域がこのプログラムで認識できませんでした。コマンドラインの引数か、177.iniの中身を確認してください。");
+			AssertToldAndEnds(run, Unknown);
+		}
+
+		[Fact]
+		public void Empty177IniIsToldAsAnUnknownTown() {
+			string dir = Directory.CreateTempSubdirectory().FullName;
+			File.WriteAllBytes(Path.Combine(dir, "177.ini"), new byte[0]);
+			using var run = new ProgramRun("", dir);
+			AssertToldAndEnds(run, Unknown);
 		}
 
 		[Fact]
