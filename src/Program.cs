@@ -26,9 +26,9 @@ class Program
 
 		// area をKeyにして _InitUrl でDictionaryを作り、都府県の気象情報サイトのURLを紐付けをして文字列に入れる
 		_CreateWeather(area);
-		string crlmsg = area + "、のお天気情報を読み込みました。";
-		Console.WriteLine(crlmsg);
-		ss.Speak(crlmsg);
+		string loadedMsg = area + "、のお天気情報を読み込みました。";
+		Console.WriteLine(loadedMsg);
+		ss.Speak(loadedMsg);
 
 		// readIdx starts at -1, so this first DownArrow step lands on item 0, the heading of
 		// today's forecast.
