@@ -8,7 +8,7 @@ using PrilaVan.Class;
 
 class Program
 {
-	static PrilaVan.Class.Weather weather = new PrilaVan.Class.Weather();
+	static Weather weather = new Weather();
 	static Dictionary<string,string> url = new Dictionary<string,string>();
 
 	static int weatherIdx = 0;
@@ -58,7 +58,7 @@ class Program
 			};
 		}
 		End : ;
-		System.Environment.Exit(0);
+		Environment.Exit(0);
  	}
 	
 	/// <summary>
@@ -104,7 +104,7 @@ class Program
 	}
 
 	static void _CreateWeather(string area) {
-		PrilaVan.Util.Web web = new PrilaVan.Util.Web {
+		Web web = new Web {
 			encHtml = Encoding.GetEncoding("EUC-JP")
 		};
 		string url_weather;
@@ -156,7 +156,7 @@ class Program
 			Environment.Exit(-1);
 		}
 		string area = "";
-		using( System.IO.StreamReader sr = new System.IO.StreamReader("177.ini", Encoding.GetEncoding("SHIFT-JIS")) ) {
+		using( StreamReader sr = new StreamReader("177.ini", Encoding.GetEncoding("SHIFT-JIS")) ) {
 			// Only the first line of 177.ini is used, trimmed, and it must match a key in url
 			// exactly.
 			area = (sr.ReadLine() ?? "").Trim();
