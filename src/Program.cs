@@ -69,7 +69,7 @@ class Program
 		if(ss.State == SynthesizerState.Speaking) {
 			ss.SpeakAsyncCancelAll();
 		}
-		string str = weatherDic[weatherIdx][readIdx].ToString();
+		string str = weatherDic[weatherIdx][readIdx];
 		Console.WriteLine(str);
 		ss.SpeakAsync(str);
 	}
@@ -85,7 +85,7 @@ class Program
 			// UpArrow stops at item 0 and does not wrap, unlike DownArrow.
 			readIdx = readIdx == 0 ? 0 : readIdx-1;
 		}
-		string str = weatherDic[weatherIdx][readIdx].ToString();
+		string str = weatherDic[weatherIdx][readIdx];
 		Console.WriteLine(str);
 		ss.SpeakAsync(str);
 	}
