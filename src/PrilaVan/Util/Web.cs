@@ -42,8 +42,7 @@ namespace PrilaVan.Util {
 			byte[] downloadData = _client.DownloadData(url);
 			// The bytes are decoded with encHtml, so callers must set it to the page's real
 			// charset.
-			string html = encHtml.GetString(downloadData);
-			return html;
+			return encHtml.GetString(downloadData);
 		}
 
 		public string GetContent(string html, string startTag, string endTag) {
