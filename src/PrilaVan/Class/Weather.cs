@@ -16,9 +16,9 @@ namespace PrilaVan.Class {
 			string[] txt = text.Split('\n');
 			// The temperature is the text after the last ']' on its line. For example, "[x]12"
 			// gives "12". With no ']', LastIndexOf returns -1 and the whole line is kept.
-			int tmax = txt[5].Length;
+			int len_t_max = txt[5].Length;
 			int idx_t_max = txt[5].LastIndexOf("]");
-			int tmin = txt[7].Length;
+			int len_t_min = txt[7].Length;
 			int idx_t_min = txt[7].LastIndexOf("]");
 			// Equals here compares references, so the heading is written only when the Today or
 			// Tomorrow dictionary of this instance is passed in.
@@ -31,13 +31,13 @@ namespace PrilaVan.Class {
 			dic[2] = txt[3];
 			dic[3] = txt[4];
 			dic[4] = "最高気温";
-			dic[5] = txt[5].Substring(idx_t_max+1, tmax - idx_t_max-1) + " ど";
+			dic[5] = txt[5].Substring(idx_t_max+1, len_t_max - idx_t_max-1) + " ど";
 			dic[6] = "前日比";
 			// The change from the previous day is taken by cutting the first and last character
 			// off the line. For example, "[+2]" gives "+2".
 			dic[7] = txt[6].Substring(1, txt[6].Length-2).Trim() + " ど";
 			dic[8] = "最低気温";
-			dic[9] = txt[7].Substring(idx_t_min+1, tmin - idx_t_min-1) + " ど";
+			dic[9] = txt[7].Substring(idx_t_min+1, len_t_min - idx_t_min-1) + " ど";
 			dic[10] = "前日比";
 			dic[11] = txt[8].Substring(1, txt[8].Length-2).Trim() + " ど";
 			dic[12] = "降水確率";
